@@ -1,0 +1,78 @@
+using ATSIICore;
+using ATSIICore.Report;
+using ATSIICore.Report.Data;
+using Report;
+using System.Xml;
+using XRite.Utility.Collections;
+
+namespace JobSummaryReport
+{
+	/// <summary>
+	/// JobSummaryReportBuilder is the class responsible for building the report
+	/// for the Jobs selected with the attributes selected.
+	/// </summary>
+	public class JobSummaryReportBuilder : IReportBuilder
+	{
+		/// <summary>report builder helper class.</summary>
+		private readonly ReportBuilderHelper helper;
+
+		/// <summary>Data source for getting job information.</summary>
+		private readonly DBJobInformationDataSource jobInformationDataSource;
+
+		/// <summary>
+		/// Constructor for JobSummaryReportBuilder.
+		/// </summary>
+		/// <param name="helper">a helper class used for parts of the report building.</param>
+		/// <param name="jobInformationDataSource">thing that gets job information.</param>
+		public JobSummaryReportBuilder(ReportBuilderHelper helper, DBJobInformationDataSource jobInformationDataSource)
+		{
+			this.helper = helper;
+			this.jobInformationDataSource = jobInformationDataSource;
+		}
+
+		/// <summary>
+		/// This method prepares the report to be returned.
+		/// </summary>
+		/// <param name="jobId"> the id of the job.</param>
+		/// <param name="attributes">the attributes to be used in the report.</param>
+		/// <returns>A XML Document that contains the report.</returns>
+		public XmlDocument GenerateReport(int jobId, Set attributes)
+		{
+			// init the report
+			helper.InitReport(jobId, attributes);
+
+			// create all the elements that don't rely on any color values specifically.
+			helper.CreateCommonElements();
+
+			// create the color patch map
+			helper.CreateColorPatchMap();
+
+			// create the front sheet information.
+			helper.CreateFrontSheetInformation();
+
+			// create the back sheet information.
+			helper.CreateBackSheetInformation();
+
+			// Calculate the average and delta for each color
+			helper.CalculateJobStatistics();
+
+			// create all the attribute elements.
+			helper.CreateAllAttributeElements();
+
+			// create the job status element.
+			helper.CreateJobStatusElement();
+
+			return helper.GetXmlDocument();
+		}
+
+		/// <summary>
+		/// This method is used to do any work with the resulting file 
+		/// after the reports been generated.
+		/// </summary>
+		/// <param name="fileName">fully qualified name of the file to be prepared.</param>
+		public void PrepareForReport(string fileName)
+		{
+			
+		}
+	}
+}
