@@ -1,6 +1,8 @@
 using ATSIICore;
+using ATSIICore.Jobs;
 using ATSIICore.Report;
 using ATSIICore.Report.Data;
+using NUnit.Framework;
 using Report;
 using System.Xml;
 using XRite.Utility.Collections;
@@ -73,6 +75,26 @@ namespace JobSummaryReport
 		public void PrepareForReport(string fileName)
 		{
 			
+		}
+
+		/// <summary>TestFixture for JobSummaryReportBuilder.</summary>
+		[TestFixture]
+		public class ReportBuilderTest
+		{
+			/// <summary> Tests the report of a job with one of its two attributes chosen.</summary>
+			[Test]
+			public void TestGenerateReport()
+			{
+				var jobInformationDataSource = new DBJobInformationDataSource(ATSIIAppsHelper.GetSqlConnection());
+				var jobColorResultCalculator = new JobColorResultCalculator();
+				var reportBuilder = new JobSummaryReportBuilder(new ReportBuilderHelper("Job Summary Report", jobInformationDataSource, new ReportDataSourceFactory().CreateJobReportDataSource(), new JobColorResultsAverager(jobColorResultCalculator), jobColorResultCalculator, false, -1), jobInformationDataSource);
+
+				var report = reportBuilder.GenerateReport(1, new Set(new[] { "Customer" }));
+
+				Assert.AreEqual("Northwind Books", report.SelectSingleNode("/Report/Attribute[@Name='Customer']").InnerText);
+				Assert.IsNull(report.SelectSingleNode("/Report/Attribute[@Name='Press']"));
+				Assert.AreEqual("1.49 -0.01", report.SelectSingleNode("/Report/Statistic[@Color='Magenta']").InnerText);
+			}
 		}
 	}
 }
