@@ -111,10 +111,10 @@ namespace JobSummaryReport
 				var reportOptionsModel = new ReportOptionsModel();
 
 				// create report option ini file
-				var iFormattedIniFile = iniFileFactory.CreateINIFile("JobSummaryReport.ini");
+				var reportOptionsIniFile = iniFileFactory.CreateINIFile("JobSummaryReport.ini");
 
 				// create the show modal logic.
-				IReportOptionsDialogShower dlgShower = new ReportOptionsDialogShower(attributeSet, reportOptionsModel, frmReportOptions, iFormattedIniFile, parent);
+				IReportOptionsDialogShower dlgShower = new ReportOptionsDialogShower(attributeSet, reportOptionsModel, frmReportOptions, reportOptionsIniFile, parent);
 
 				// density only controller
 				var reportDensityOnlyController = new ReportDensityOnlyController(jobDataSourceFactory);
